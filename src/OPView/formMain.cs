@@ -807,7 +807,7 @@ namespace OPView
         /// </summary>
         private void AddDetailItemStr(string sKey, string sValue, string sGroup, bool bShowEmpty = false)
         {
-            if (bShowEmpty || !string.IsNullOrEmpty(sValue.Trim()))
+            if (bShowEmpty || !string.IsNullOrEmpty(sValue?.Trim()))
             {
                 var lvi = lvDetail.Items.Add(sKey);
                 lvi.Group = lvDetail.Groups[sGroup];
