@@ -37,7 +37,7 @@ class Lang
                 // The file name without ".lng" is the language name that LoadLanguage takes, so
                 // both must use the same naming.
                 sLang = sFile.Substring(0, sFile.Length - 4); // ".lng" entfernen
-                sLang = sLang.Substring(sLang.LastIndexOf('\\') + 1); // Dateinamen extrahieren
+                sLang = sLang.Substring(sLang.LastIndexOfAny(new char[] { '\\', '/' }) + 1); // Dateinamen extrahieren
 
                 item = mnuItem.DropDownItems.Add(sLang, null, onClick);
                 ((ToolStripMenuItem)item).Checked = (sLang == Lang.CurrentLanguage);
