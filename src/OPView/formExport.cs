@@ -223,7 +223,7 @@ namespace OPView
             // The save dialog has OverwritePrompt turned off, so this is the only overwrite check,
             // and it covers typed names as well.
             if (System.IO.File.Exists(this.txtFileName.Text)) {
-                if (MessageBox.Show(this, Lang.GetStr("Export.MsgExportExistsText", "Die Datei \"{0}\" existiert bereits.\\wSoll diese Datei überschrieben werden?", this.txtFileName.Text), Lang.GetStr("Export.MsgExportExistsTitle", "Exportieren"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No) {
+                if (MessageBox.Show(this, Lang.GetStr("Export.MsgExportExistsText", "Die Datei \"{0}\" existiert bereits.\r\nSoll diese Datei überschrieben werden?", this.txtFileName.Text), Lang.GetStr("Export.MsgExportExistsTitle", "Exportieren"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No) {
                     return;
                 }
             }
