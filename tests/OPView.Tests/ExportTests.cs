@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -52,6 +53,38 @@ namespace OPView.Tests
             Assert.Contains(aLines, l => l.StartsWith("\"Abhören\",\"TCP\",\"127.0.0.1\",\"\",\"" + iTcpPort + "\",\"0.0.0.0\",\"Alle\",\"0\",\"" + System.Diagnostics.Process.GetCurrentProcess().Id + "\","));
             Assert.Contains(aLines, l => l.StartsWith("\"N/A\",\"UDP\",\"127.0.0.1\",\"\",\"" + iUdpPort + "\",\"\",\"\",\"\","));
             File.Delete(sExtShown);
+        }
+
+        [Fact]
+        public void ExportDialog_ExistingFile_AsksBeforeOverwriting()
+        {
+            string sFile = Path.Combine(Path.GetTempPath(), "opview-exists.txt");
+            File.WriteAllText(sFile, "keep");
+            string sKept = null;
+            bool bStillOpen = false;
+            Func<Form, bool> isQuestion = f => !(f is formMain) && !(f is formExport);
+
+            Ui.Run(() => {
+                Ui.Fresh();
+                formMain form = Ui.OpenMain();
+                HlpMain.Settings.LastExportFileName = sFile;
+                Ui.WhenShown<formExport>(dlg => {
+                    Ui.WhenShown<Form>(msg => msg.DialogResult = DialogResult.No, isQuestion);
+                    Ui.Get<Button>(dlg, "btnOk").PerformClick();
+                    sKept = File.ReadAllText(sFile);
+                    bStillOpen = dlg.Visible;
+
+                    Ui.WhenShown<Form>(msg => msg.DialogResult = DialogResult.Yes, isQuestion);
+                    Ui.Get<Button>(dlg, "btnOk").PerformClick();
+                });
+                Ui.Get<ToolStripMenuItem>(form, "mnuFileExport").PerformClick();
+                form.Close();
+            });
+
+            Assert.Equal("keep", sKept);
+            Assert.True(bStillOpen);
+            Assert.StartsWith("Nr.\tStatus", File.ReadAllText(sFile).TrimStart('\uFEFF'));
+            File.Delete(sFile);
         }
     }
 }

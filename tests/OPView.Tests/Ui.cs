@@ -71,12 +71,12 @@ namespace OPView.Tests
         /// Runs act on the first shown form of type T, from a timer, so that it runs inside the
         /// modal loop that opened the form. A failure closes the form and fails the test.
         /// </summary>
-        public static void WhenShown<T>(Action<T> act) where T : Form
+        public static void WhenShown<T>(Action<T> act, Func<T, bool> match = null) where T : Form
         {
             System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
             tmr.Interval = 50;
             tmr.Tick += (s, e) => {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (match == null || match(f)));
                 if (form == null) return;
                 tmr.Stop();
                 try { act(form); } catch (Exception ex) { exTimer = ex; form.Close(); }
