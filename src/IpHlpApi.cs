@@ -171,7 +171,7 @@ namespace IpHlpApi
         public static byte[] GetTable(IpHlp.Protocol proto)
         {
             int iSize = 0;
-            byte[] aTable = new byte[0];
+            byte[] aTable;
             uint uRet;
             do {
                 aTable = new byte[Math.Max(iSize, 4)];

@@ -22,9 +22,7 @@ namespace OPView.Tests
         [Fact]
         public void GetTcpConnections_FindsOwnListener_DroppedWhenHidingUnconnected()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             IpHlp.StateStrings.Listen = "Abhören";
 
             IpHlp.TcpUdpConnection con = Assert.Single(Read(IpHlp.Protocol.TCP, iPort));
@@ -43,9 +41,7 @@ namespace OPView.Tests
         [Fact]
         public void GetTcpConnections_ConnectionStates_OwnerlessTimeWaitHiddenWithSystemProcesses()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             TcpClient client = new TcpClient();
             client.Connect(IPAddress.Loopback, iPort);
             TcpClient server = listener.AcceptTcpClient();
@@ -81,9 +77,7 @@ namespace OPView.Tests
         [Fact]
         public void ResolveIP_NamesLocalAddressAndUnspecifiedRemote()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             IpHlp.HostNameAllString = "Alle";
 
             IpHlp.TcpUdpConnection con = Assert.Single(Read(IpHlp.Protocol.TCP, iPort, bResolve: true));

@@ -14,9 +14,7 @@ namespace OPView.Tests
         [Fact]
         public void ExportDialog_CsvTemplate_WritesHeaderLinesAndFooter()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iTcpPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iTcpPort);
             UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             int iUdpPort = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
             string sFile = Path.Combine(Path.GetTempPath(), "opview-export.txt");

@@ -16,9 +16,7 @@ namespace OPView.Tests
         [Fact]
         public void Program_PortableStart_OpensMainWindowWithConnectionListFilled()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             string sIni = null;
             bool bFound = false;
             Ui.Run(() => {
@@ -41,9 +39,7 @@ namespace OPView.Tests
         [Fact]
         public void SettingsDialog_OkStoresAndRedraws_CancelKeepsAll()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             Ui.Run(() => {
                 Ui.Fresh();
                 HlpMain.PortNames[iPort.ToString()] = "testsvc";
@@ -97,9 +93,7 @@ namespace OPView.Tests
             Ui.Run(() => {
                 Ui.Fresh();
                 formMain form = Ui.OpenMain();
-                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+                TcpListener listener = Ui.Listen(out int iPort);
                 Assert.Null(Ui.Row(form, iPort));
                 Ui.Get<ToolStripButton>(form, "tbMainRefresh").PerformClick();
                 Assert.NotNull(Ui.Row(form, iPort));
@@ -117,9 +111,7 @@ namespace OPView.Tests
         [Fact]
         public void Filters_ChangeTheList_MenuAndToolbarStayInStep()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             int iUdpPort = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
             Ui.Run(() => {
@@ -182,9 +174,7 @@ namespace OPView.Tests
         [Fact]
         public void SelectedRow_FillsDetailPane_ModulesDialogListsModulesAndEscapeCloses()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TcpListener listener = Ui.Listen(out int iPort);
             Ui.Run(() => {
                 Ui.Fresh();
                 formMain form = Ui.OpenMain();

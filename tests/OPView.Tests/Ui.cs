@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -47,6 +49,15 @@ namespace OPView.Tests
             Environment.SetEnvironmentVariable("APPDATA", sDir);
             HlpMain.Settings.IsPortable = false;
             return sDir;
+        }
+
+        /// <summary>A TCP listener on a free port of 127.0.0.1.</summary>
+        public static TcpListener Listen(out int iPort)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            return listener;
         }
 
         public static formMain OpenMain()
