@@ -62,9 +62,11 @@ namespace OPView {
             ListViewItem lvNewItem;
             ProcessModuleCollection modArr;
 
-            // Reading Modules can throw for processes this program cannot access; nothing here
-            // catches that.
-            modArr = pubProcess.Modules;
+            // Reading Modules throws for processes this program cannot access or that have exited;
+            // the form then closes, as it does without a process.
+            try {
+                modArr = pubProcess.Modules;
+            } catch (Exception) { Close(); return; }
 
             if (modArr == null) { return; }
 

@@ -198,6 +198,17 @@ namespace OPView.Tests
                 Ui.Get<ToolStripMenuItem>(form, "mnuViewModules").PerformClick();
                 Assert.Equal(Process.GetCurrentProcess().Modules.Count, iModules);
                 form.Close();
+
+                // A process that has exited since it was read: the dialog closes instead of failing.
+                Process sleeper = Process.Start("sleep", "30");
+                Process gone = Process.GetProcessById(sleeper.Id);
+                Assert.EndsWith("sleep", gone.ProcessName);
+                sleeper.Kill();
+                sleeper.WaitForExit();
+                using (formModules dlg = new formModules { pubProcess = gone }) {
+                    dlg.ShowDialog();
+                    Assert.Empty(Ui.Get<ListView>(dlg, "lvModules").Items);
+                }
             });
             listener.Stop();
         }
