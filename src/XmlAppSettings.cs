@@ -40,12 +40,13 @@ internal class XmlAppSettings
     public XmlAppSettings(string sFileName)
     {
         // A missing, unreadable or empty file leaves a fresh document with a "gAppSettings" root,
-        // so later SetValue calls have a root to build on. The catch covers the case where the
-        // failed load already appended nodes and a second root or declaration is rejected.
+        // so later SetValue calls have a root to build on. Nodes that the failed load already
+        // appended are cleared first, so the new declaration and root are not rejected.
         if (!LoadFromFile(sFileName))
         {
             try
             {
+                Clear();
                 CreateXmlDelaration("utf-8");
                 CreateRootNode("gAppSettings");
 
@@ -64,12 +65,12 @@ internal class XmlAppSettings
             privXML.Load(sFileName);
 
             // The first child is usually the XML declaration, which has no children. In that case
-            // the next sibling, normally the root element, is taken instead.
+            // the root element is taken instead, past any comment or processing instruction.
             privRootNode = privXML.FirstChild;
 
             if (!privRootNode.HasChildNodes)
             {
-                privRootNode = privRootNode.NextSibling;
+                privRootNode = privXML.DocumentElement;
             }
 
             // A root with no children counts as a failed load, so the constructor starts a fresh
