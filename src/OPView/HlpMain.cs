@@ -143,9 +143,9 @@ namespace OPView
                     // fewer fields are skipped.
                     sItems = sLine.Split('\t');
                     if (sItems.Length >= 2) {
-                        // Add throws on a duplicate port number or on a second call, which ends
-                        // the load with false. Entries read before the error stay in PortNames.
-                        PortNames.Add(sItems[0], sItems[1]);
+                        // A port number listed again, or read again by a second call, takes the
+                        // later name.
+                        PortNames[sItems[0]] = sItems[1];
                     }
                 }
             } catch {

@@ -91,7 +91,7 @@ namespace OPView.Tests
             Assert.True(HlpMain.LoadPortsDat());
             Assert.Equal("ssh", HlpMain.GetPortName("22"));
             Assert.Equal("65000", HlpMain.GetPortName("65000"));
-            Assert.False(HlpMain.LoadPortsDat());
+            Assert.True(HlpMain.LoadPortsDat());
 
             string sDir = TempFile();
             Directory.CreateDirectory(sDir);
@@ -146,6 +146,14 @@ namespace OPView.Tests
             Assert.True(xml.SaveToFile(sFile));
             XmlAppSettings loaded = new XmlAppSettings(sFile);
             Assert.Equal("text", loaded.GetValueString("a.b", ""));
+
+            // A comment before the root is passed over; a file cut short starts afresh.
+            File.WriteAllText(sFile, "<?xml version=\"1.0\"?><!-- c --><r><a><b>text</b></a></r>");
+            Assert.Equal("text", new XmlAppSettings(sFile).GetValueString("a.b", ""));
+            File.WriteAllText(sFile, "<?xml version=\"1.0\"?><r><a>");
+            XmlAppSettings empty = new XmlAppSettings(sFile);
+            Assert.True(empty.SetValue("a.b", "x"));
+            Assert.Equal("x", empty.GetValueString("a.b", ""));
             File.Delete(sFile);
         }
     }
