@@ -109,7 +109,7 @@ class INI {
     }
 
     [DllImport("kernel32")]
-    static extern long WritePrivateProfileString(string lpAppName,  // Adresse des Abschnittnamen
+    static extern int WritePrivateProfileString(string lpAppName,  // Adresse des Abschnittnamen
                                                  string lpKeyName,  // Adresse des Eintragsnamen
                                                  string lpString,   // Adresse der Zeichenfolge
                                                  string lpFileName  // Adresse des Initialisierungsdateinamen

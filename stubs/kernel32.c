@@ -134,8 +134,8 @@ unsigned int GetPrivateProfileString(const char *lpAppName, const char *lpKeyNam
 }
 
 /* Writes the key's value, creating the file, the section or the key; a NULL value removes the key. */
-long WritePrivateProfileString(const char *lpAppName, const char *lpKeyName, const char *lpString,
-                               const char *lpFileName)
+int WritePrivateProfileString(const char *lpAppName, const char *lpKeyName, const char *lpString,
+                              const char *lpFileName)
 {
     ini_file ini;
     long sec, item, last, i;
