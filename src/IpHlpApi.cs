@@ -123,7 +123,8 @@ namespace IpHlpApi
                 }
             }
             try {
-                tucon.ProcName = Process.GetProcessById(tucon.PID).ProcessName;
+                using (Process proc = Process.GetProcessById(tucon.PID))
+                    tucon.ProcName = proc.ProcessName;
             } catch {
                 tucon.ProcName = "";
             }

@@ -570,6 +570,7 @@ namespace OPView
                 return;
             bool flag = false;
             IpHlp.TcpUdpConnection ent = new IpHlp.TcpUdpConnection();
+            Process process = null;
             try
             {
                 Cursor = Cursors.WaitCursor;
@@ -584,7 +585,6 @@ namespace OPView
                 ent = IpHlp.TcpUdpConnectionList[index2];
                 AddDetailConnectionInformation(ent);
                 var pID = ent.PID;
-                Process process = null;
                 try
                 {
                     // GetProcessById throws when the process has already exited or the PID is
@@ -697,6 +697,9 @@ namespace OPView
             }
             finally
             {
+                // The pane is rebuilt on every refresh, so the process handle is released here.
+                if (process != null)
+                    process.Dispose();
                 mnuViewModules.Enabled = flag;
                 lvDetail.Columns[0].AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
                 lvDetail.Columns[1].AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
