@@ -65,7 +65,7 @@ class Lang
             string sLine, s1, sValue;
             int iPos;
 
-            StreamReader sr = new StreamReader(sLangFileName);
+            using (StreamReader sr = new StreamReader(sLangFileName))
             while (!sr.EndOfStream)
             {
                 sLine = sr.ReadLine().TrimStart();
@@ -95,12 +95,11 @@ class Lang
                     }
                 }
             }
-            // If an exception is thrown while reading, the reader is not closed and the keys read
-            // up to that point stay in the table.
-            sr.Close();
         }
         catch
         {
+            // A file that fails partway leaves no partial table behind the default's name.
+            htLanguage.Clear();
             return false;
         }
 
