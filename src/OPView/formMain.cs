@@ -112,12 +112,12 @@ namespace OPView
             {
                 iSize = 8;
             }
-            Font font1 = new Font(Lang.GetStr("General.Font.Name", "Tahoma"), iSize);
-            Font = font1;
-            lvCon.Font = font1;
-            tbMain.Font = font1;
+            Font fontLang = new Font(Lang.GetStr("General.Font.Name", "Tahoma"), iSize);
+            Font = fontLang;
+            lvCon.Font = fontLang;
+            tbMain.Font = fontLang;
 
-            mnuMain.Font = font1;
+            mnuMain.Font = fontLang;
             string mnuLangStr = Lang.GetStr("Main.mnuLanguage", "Sprache");
             // Appends the English word to the language menu caption, so the menu stays
             // recognizable in any language.
@@ -241,17 +241,12 @@ namespace OPView
             HlpMain.Settings.ShowPortNames = mnuViewShowPortNames.Checked;
             HlpMain.Settings.HideSystemProcs = mnuViewHideSystem.Checked;
             HlpMain.Settings.HideUnconnected = mnuViewHideUnconnected.Checked;
-            bool flag1 = mnuViewProtocolTCP.Checked;
-            if (flag1)
+            if (mnuViewProtocolTCP.Checked)
                 HlpMain.Settings.ProtocolFilter = 1;
+            else if (mnuViewProtocolUDP.Checked)
+                HlpMain.Settings.ProtocolFilter = 2;
             else
-            {
-                bool flag2 = mnuViewProtocolUDP.Checked;
-                if (flag2)
-                    HlpMain.Settings.ProtocolFilter = 2;
-                else
-                    HlpMain.Settings.ProtocolFilter = 0;
-            }
+                HlpMain.Settings.ProtocolFilter = 0;
             HlpMain.Settings.AutoRefresh = mnuViewAutoRefresh.Checked;
             HlpMain.SaveSettings();
         }
@@ -294,7 +289,7 @@ namespace OPView
             int SelPID = -1;
             int NewSelIdx = -1;
             string sMsg = "";
-            IpHlp.TcpUdpConnection Entry = new IpHlp.TcpUdpConnection();
+            IpHlp.TcpUdpConnection Entry;
             Cursor = Cursors.WaitCursor;
             if (lvCon.SelectedItems.Count > 0)
             {
@@ -319,8 +314,7 @@ namespace OPView
             // again through that Tag.
             IpHlp.TcpUdpConnectionList.Sort(tcpEntComp);
 
-            int num10 = IpHlp.TcpUdpConnectionList.Count - 1;
-            for (int i = 0; i <= num10; i++)
+            for (int i = 0; i < IpHlp.TcpUdpConnectionList.Count; i++)
             {
                 Entry = IpHlp.TcpUdpConnectionList[i];
                 // add to list view
@@ -441,7 +435,7 @@ namespace OPView
                     newItem.SubItems.Add("");
                     newItem.SubItems.Add("");
                 }
-                newItem.SubItems.Add((Entry.PID).ToString());
+                newItem.SubItems.Add(Entry.PID.ToString());
                 newItem.SubItems.Add(Entry.ProcName);
             }
             lvCon.EndUpdate();
@@ -476,10 +470,10 @@ namespace OPView
                     // local and remote address columns get 3/8 each and the process name gets 2/8.
                     // Example: client width 688 minus 95+35+50+50+50 = 408; 408/8 = 51; the widths
                     // become 153, 153 and 102.
-                    int temp = (lvCon.ClientSize.Width - lvCon.Columns[0].Width - lvCon.Columns[1].Width - lvCon.Columns[3].Width - lvCon.Columns[5].Width - lvCon.Columns[6].Width) / 8;
-                    lvCon.Columns[2].Width = temp * 3;
-                    lvCon.Columns[4].Width = temp * 3;
-                    lvCon.Columns[7].Width = temp * 2;
+                    int iWidthUnit = (lvCon.ClientSize.Width - lvCon.Columns[0].Width - lvCon.Columns[1].Width - lvCon.Columns[3].Width - lvCon.Columns[5].Width - lvCon.Columns[6].Width) / 8;
+                    lvCon.Columns[2].Width = iWidthUnit * 3;
+                    lvCon.Columns[4].Width = iWidthUnit * 3;
+                    lvCon.Columns[7].Width = iWidthUnit * 2;
                 }
                 else
                 {
@@ -568,8 +562,8 @@ namespace OPView
             // previous state because this early return happens before the try block.
             if (lvCon.SelectedItems.Count != 1)
                 return;
-            bool flag = false;
-            IpHlp.TcpUdpConnection ent = new IpHlp.TcpUdpConnection();
+            bool bModulesReadable = false;
+            IpHlp.TcpUdpConnection ent;
             Process process = null;
             try
             {
@@ -577,20 +571,19 @@ namespace OPView
                 lvDetail.BeginUpdate();
                 // The Tag is the row's index in the sorted connection list. It is set in
                 // UpdateConnectionList.
-                int index2 = Convert.ToInt32(lvCon.SelectedItems[0].Tag);
+                int iConIdx = Convert.ToInt32(lvCon.SelectedItems[0].Tag);
 
-                if ((index2 > 0) && (index2 >= IpHlp.TcpUdpConnectionList.Count))
+                if ((iConIdx > 0) && (iConIdx >= IpHlp.TcpUdpConnectionList.Count))
                     return;
 
-                ent = IpHlp.TcpUdpConnectionList[index2];
+                ent = IpHlp.TcpUdpConnectionList[iConIdx];
                 AddDetailConnectionInformation(ent);
-                var pID = ent.PID;
                 try
                 {
                     // GetProcessById throws when the process has already exited or the PID is
                     // unknown. process then stays null, and only the "no information" note is
                     // shown.
-                    process = Process.GetProcessById(pID);
+                    process = Process.GetProcessById(ent.PID);
                 }
                 catch
                 {
@@ -628,7 +621,7 @@ namespace OPView
                             // Enables the Modules menu item only when the module list could
                             // actually be read. Reading it throws for processes whose modules
                             // cannot be accessed.
-                            flag = modules.Count > 0;
+                            bModulesReadable = modules.Count > 0;
                         }
                         catch
                         {
@@ -700,7 +693,7 @@ namespace OPView
                 // The pane is rebuilt on every refresh, so the process handle is released here.
                 if (process != null)
                     process.Dispose();
-                mnuViewModules.Enabled = flag;
+                mnuViewModules.Enabled = bModulesReadable;
                 lvDetail.Columns[0].AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
                 lvDetail.Columns[1].AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
                 lvDetail.EndUpdate();
@@ -716,25 +709,25 @@ namespace OPView
         private void AddDetailConnectionInformation(IpHlp.TcpUdpConnection rec)
         {
             string sMsg;
-            string s3 = "";
+            string sHostName = "";
 
             var ipAddr = rec.LocalEndPoint.Address.ToString();
 
             if (mnuViewResolveNames.Checked)
-                s3 = rec.LocalHostName;
+                sHostName = rec.LocalHostName;
 
-            if (s3 == ipAddr)
-                s3 = "";
+            if (sHostName == ipAddr)
+                sHostName = "";
 
-            if (HlpMain.Settings.DetailResolveHostNames && s3 == "")
-                s3 = IpHlpApi32Wrapper.GetHostName(ipAddr);
+            if (HlpMain.Settings.DetailResolveHostNames && sHostName == "")
+                sHostName = IpHlpApi32Wrapper.GetHostName(ipAddr);
 
-            if (s3 == ipAddr)
-                s3 = "";
+            if (sHostName == ipAddr)
+                sHostName = "";
 
-            if (s3 != "")
+            if (sHostName != "")
             {
-                sMsg = ipAddr + " (" + s3 + ")";
+                sMsg = ipAddr + " (" + sHostName + ")";
             }
             else
             {
@@ -756,52 +749,50 @@ namespace OPView
             // them.
             if (rec.Protocol != IpHlp.Protocol.TCP)
                 return;
+            sHostName = "";
+            ipAddr = rec.RemoteEndPoint.Address.ToString();
+            // The unspecified remote address gets the localized "All" text instead of a
+            // lookup.
+            if (ipAddr == "0.0.0.0")
             {
-                s3 = "";
-                ipAddr = rec.RemoteEndPoint.Address.ToString();
-                // The unspecified remote address gets the localized "All" text instead of a
-                // lookup.
-                if (ipAddr == "0.0.0.0")
-                {
-                    s3 = Lang.GetStr("Main.HostName.All", "Alle");
-                }
-                else
-                {
-                    if (mnuViewResolveNames.Checked)
-                        s3 = rec.RemoteHostName;
-
-                    if (s3 == ipAddr)
-                        s3 = "";
-
-                    if (HlpMain.Settings.DetailResolveHostNames && s3 == "")
-                        s3 = IpHlpApi32Wrapper.GetHostName(ipAddr);
-
-                    if (s3 == ipAddr)
-                        s3 = "";
-                }
-                if (s3 != "")
-                {
-                    sMsg = ipAddr + " (" + s3 + ")";
-                }
-                else
-                {
-                    sMsg = ipAddr;
-                }
-
-                AddDetailItemStr(Lang.GetStr("Main.Detail.Name.RemAddr", "Remote-Adresse:"), sMsg, "lvgConInfo", true);
-                sMsg = HlpMain.GetPortName(rec.RemoteEndPoint.Port.ToString());
-                if (sMsg != rec.RemoteEndPoint.Port.ToString())
-                {
-                    sMsg = " (" + sMsg + ")";
-                }
-                else
-                {
-                    sMsg = "";
-                }
-
-                sMsg = rec.RemoteEndPoint.Port + sMsg;
-                AddDetailItemStr(Lang.GetStr("Main.Detail.Name.RemPort", "Remote-Port:"), sMsg, "lvgConInfo", true);
+                sHostName = Lang.GetStr("Main.HostName.All", "Alle");
             }
+            else
+            {
+                if (mnuViewResolveNames.Checked)
+                    sHostName = rec.RemoteHostName;
+
+                if (sHostName == ipAddr)
+                    sHostName = "";
+
+                if (HlpMain.Settings.DetailResolveHostNames && sHostName == "")
+                    sHostName = IpHlpApi32Wrapper.GetHostName(ipAddr);
+
+                if (sHostName == ipAddr)
+                    sHostName = "";
+            }
+            if (sHostName != "")
+            {
+                sMsg = ipAddr + " (" + sHostName + ")";
+            }
+            else
+            {
+                sMsg = ipAddr;
+            }
+
+            AddDetailItemStr(Lang.GetStr("Main.Detail.Name.RemAddr", "Remote-Adresse:"), sMsg, "lvgConInfo", true);
+            sMsg = HlpMain.GetPortName(rec.RemoteEndPoint.Port.ToString());
+            if (sMsg != rec.RemoteEndPoint.Port.ToString())
+            {
+                sMsg = " (" + sMsg + ")";
+            }
+            else
+            {
+                sMsg = "";
+            }
+
+            sMsg = rec.RemoteEndPoint.Port + sMsg;
+            AddDetailItemStr(Lang.GetStr("Main.Detail.Name.RemPort", "Remote-Port:"), sMsg, "lvgConInfo", true);
         }
 
         /// <summary>
@@ -1180,16 +1171,14 @@ namespace OPView
                 return;
             try
             {
-                int index2 = Convert.ToInt32(lvCon.SelectedItems[0].Tag);
-                if ((index2 > 0) && (index2 >= IpHlp.TcpUdpConnectionList.Count))
+                int iConIdx = Convert.ToInt32(lvCon.SelectedItems[0].Tag);
+                if ((iConIdx > 0) && (iConIdx >= IpHlp.TcpUdpConnectionList.Count))
                     return;
-                int pID;
                 Process process = null;
                 ProcessModuleCollection modules;
                 try
                 {
-                    pID = IpHlp.TcpUdpConnectionList[index2].PID;
-                    process = Process.GetProcessById(pID);
+                    process = Process.GetProcessById(IpHlp.TcpUdpConnectionList[iConIdx].PID);
                     modules = process.Modules;
                     if (modules.Count < 1)
                         return;
