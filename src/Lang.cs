@@ -62,7 +62,7 @@ class Lang
 
         try
         {
-            string sLine, s1, sValue;
+            string sLine, sKey, sValue;
             int iPos;
 
             using (StreamReader sr = new StreamReader(sLangFileName))
@@ -74,7 +74,7 @@ class Lang
                     iPos = sLine.IndexOf('=');
                     if (iPos >= 0)
                     {
-                        s1 = sLine.Substring(0, iPos);
+                        sKey = sLine.Substring(0, iPos);
                         sValue = sLine.Substring(iPos + 1).TrimStart();
 
                         sValue = sValue.Replace("\\s", " ");
@@ -89,7 +89,7 @@ class Lang
                         {
                             // A duplicate key throws in Add and is ignored here, so the first
                             // occurrence in the file wins.
-                            htLanguage.Add(s1, sValue); // Zeile anhängen
+                            htLanguage.Add(sKey, sValue); // Zeile anhängen
                         }
                         catch { }
                     }
