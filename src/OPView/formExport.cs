@@ -185,7 +185,7 @@ namespace OPView
         {
             UpdateLanguage();
 
-            string sFileExt = "";
+            string sTemplateName = "";
 
             this.txtFileName.Text = HlpMain.Settings.LastExportFileName;
 
@@ -197,12 +197,12 @@ namespace OPView
             // template number minus one.
             int i = 1;
             do {
-                sFileExt = xmlTemplates.GetValueString("template" + i.ToString() + ".name", "");
-                if (sFileExt == "") break;
+                sTemplateName = xmlTemplates.GetValueString("template" + i.ToString() + ".name", "");
+                if (sTemplateName == "") break;
 
-                this.cmbFormat.Items.Add(sFileExt);
+                this.cmbFormat.Items.Add(sTemplateName);
                 i++;
-            } while (sFileExt != "");
+            } while (sTemplateName != "");
 
             if (cmbFormat.Items.Count > 0) {
                 // The saved index can be outside the list after the template file changes. In that
