@@ -187,9 +187,7 @@ internal class XmlAppSettings
         // A null path throws here rather than returning null.
         if (sPath.Trim() == "") { return null; }
 
-#pragma warning disable 168
         string[] sNodes = sPath.Split('.');
-#pragma warning restore 168
         for (i = 0; i < sNodes.Length; i++)
         {
             NewNode = CreateChildNodeByName(CurNode, sNodes[i]);
@@ -236,9 +234,7 @@ internal class XmlAppSettings
         if (privRootNode == null) { return null; }
         if (sPath.Trim() == "") { return null; }
 
-#pragma warning disable 168
         string[] sNodes = sPath.Split('.');
-#pragma warning restore 168
         for (i = 0; i < sNodes.Length; i++)
         {
             NewNode = GetChildNodeByName(CurNode, sNodes[i]);
@@ -450,9 +446,7 @@ internal class XmlAppSettings
             // piece, and it also silently drops any empty strings that were stored. For example,
             // stored "a␐␐b␐" reads back as [a, b].
             string[] sItemDelim = new string[] { "\u0010" };
-            string[] sItemVals = new string[0];
-
-            sItemVals = node.InnerText.Split(sItemDelim, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] sItemVals = node.InnerText.Split(sItemDelim, System.StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string s in sItemVals)
             {

@@ -180,7 +180,7 @@ namespace OPView
 
         public static bool Export(string sFileName, string sHeader, string sLineTemplate, string sFooter)
         {
-            IpHlpApi.IpHlp.TcpUdpConnection tucon = default(IpHlpApi.IpHlp.TcpUdpConnection);
+            IpHlpApi.IpHlp.TcpUdpConnection tucon;
             string sLine;
             string sAddr;
             string sAddrName;
